@@ -1,0 +1,10 @@
+using Windows = System.Windows;
+
+namespace LanroZo
+{
+   
+    // Interaction logic for App.xaml
+    public partial class App : Windows.Application
+    {
+    }
+}
