@@ -95,8 +95,8 @@ namespace LanroZo.Tests
         }
 
         [Theory]
-        [InlineData("{\"info\":{\"name\":\"Cup\",\"start\":\"2018-01-30\",\"end\":\"2019-02-02\",\"track\":{\"location\":\"Lakeside\",\"venue\":\" \"}}}",
-            "========== Info ==========\nCup\n30 January 2018 - 2 February 2019\nLakeside\n")]
+        [InlineData("{\"info\":{\"name\":\"Cup\",\"start\":\"2018-01-05\",\"end\":\"2018-01-05\",\"track\":{\"location\":\"Lakeside\",\"venue\":\" \"}}}",
+            "========== Info ==========\nCup\n5 January 2018\nLakeside\n")]
         [InlineData("{\"racedel\":[2,3]}", "========== Race Delete ==========\nCount = 2\nRace IDs: 2, 3\n")]
         [InlineData("{\"skaternum\":[{\"old\":12,\"new\":21}]}", "========== Renumber Skaters ==========\nCount = 1\n12 => 21\n")]
         [InlineData("{\"skaterdel\":[21]}", "========== Skater Delete ==========\nCount = 1\nSkater IDs: 21\n")]
@@ -128,7 +128,6 @@ namespace LanroZo.Tests
         }
 
         [Theory]
-        [InlineData("2018-01-05", "2018-01-05", "5 January 2018")]
         [InlineData("2018-01-30", "2018-02-02", "30 January - 2 February 2018")]
         [InlineData("2018-12-30", "2019-01-02", "30 December 2018 - 2 January 2019")]
         [InlineData("2018-01-05", null, "")]
