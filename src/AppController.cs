@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Windows;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using LanroZo.Json;
