@@ -1,10 +1,10 @@
-using Windows = System.Windows;
+using System.Windows;
 
 namespace LanroZo
 {
    
     // Interaction logic for App.xaml
-    public partial class App : Windows.Application
+    public partial class App : Application
     {
     }
 }
