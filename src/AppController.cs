@@ -302,7 +302,6 @@ namespace LanroZo
                 // Also reached when MessageParser.Parse throws on a message that did parse as
                 // JSON.
                 LogEvent("JSON not valid");
-                return;
             }
         }
 

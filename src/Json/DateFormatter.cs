@@ -31,9 +31,7 @@ namespace LanroZo.Json
 
                 // Month is 1 to 12, so subtracting one indexes the array; e.g. 5 January 2018
                 // gives "5 January 2018".
-                var res = d.Value.Day + " " + monthNames[d.Value.Month - 1] + " " + d.Value.Year;
-
-                return res;
+                return d.Value.Day + " " + monthNames[d.Value.Month - 1] + " " + d.Value.Year;
             }
             else
                 return "";

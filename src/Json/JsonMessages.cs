@@ -252,9 +252,7 @@ namespace LanroZo.Json {
                 string number = JsonParser.GetInt(entry, key_number).ToString().PadRight(3);
                 string helmet = JsonParser.GetInt(entry, key_helmet).ToString().PadRight(3);
                 JObject skater = JsonParser.GetObject(entry, key_skater, null, false);
-                // The skater object is looked up a second time after the null check; both lookups
-                // read the same key.
-                string skaterStr = skater != null ? ParticipantParse(JsonParser.GetObject(entry, key_skater)) : "";
+                string skaterStr = skater != null ? ParticipantParse(skater) : "";
                 OutputLine(number + " " + helmet + " " + skaterStr);
             }
         }
